@@ -8,15 +8,13 @@ namespace LantaLor {
     /// Each of the program's three commands, run through Program.Main as a user runs it.
     /// </summary>
     public class JobTests : TestFiles {
-        static readonly byte[] FullBlock = {
-            0, 7, (byte)'D', (byte)'H', 0xE0, 0x01, 0x20, 0x03, 0xD2, 0x09, 0xE8, 0x80,
-            3, 0, 48, 0, 88, 0, 40, 0, 32, 0, 13, 0, 6, 5, 24, 0, 0, 0, 0, 0,
-            0x05, 0x05, 0x40, 0x00, 0x82, 0x02, 0x20, 0x00, 0x11, 0x01, 0, 0 };
+        static void Run(params string[] args) {
+            Assert.Equal(0, Notices(() => Assert.Equal(0, Program.Main(args))));
+        }
 
         byte[] Bin(string xml, params string[] display) {
-            string bin = PathOf("settings.bin");
-            Assert.Equal(0, Notices(() => Assert.Equal(0, Program.Main(new[] { "bin", xml, bin }.Concat(display).ToArray()))));
-            return File.ReadAllBytes(bin);
+            Run(new[] { "bin", xml, PathOf("settings.bin") }.Concat(display).ToArray());
+            return File.ReadAllBytes(PathOf("settings.bin"));
         }
 
         [Fact]
@@ -29,11 +27,11 @@ namespace LantaLor {
         [Fact]
         public void SaveWritesTheLoadedSettingsOrTheDefaults() {
             string input = Write(Settings(), "in.xml");
-            Assert.Equal(0, Program.Main(new[] { "save", PathOf("out.xml"), input }));
+            Run("save", PathOf("out.xml"), input);
             Assert.Equal(FullBlock, Bin(PathOf("out.xml")));
             Assert.Equal("test panel", CommentOf(PathOf("out.xml")));
 
-            Assert.Equal(0, Program.Main(new[] { "save", PathOf("new.xml") }));
+            Run("save", PathOf("new.xml"));
             byte[] defaults = new byte[44];
             defaults[2] = (byte)'D';
             defaults[3] = (byte)'H';
@@ -54,7 +52,7 @@ namespace LantaLor {
             second.Descendants("IVS").Single().Value = "True";
             string a = Write(Settings(), "a.xml"), b = Write(second, "b.xml"), image = PathOf("image.bin");
 
-            Assert.Equal(0, Notices(() => Assert.Equal(0, Program.Main(new[] { "eeprom", image, a, "", b }))));
+            Run("eeprom", image, a, "", b);
 
             byte[] secondBlock = FullBlock.Take(32).ToArray();
             secondBlock[1] = 9;

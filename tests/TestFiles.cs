@@ -15,6 +15,14 @@ namespace LantaLor {
     public abstract class TestFiles : IDisposable {
         readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
+        /// <summary>
+        /// The full block that Settings() gives; its first 32 bytes are the display block.
+        /// </summary>
+        protected static readonly byte[] FullBlock = {
+            0, 7, (byte)'D', (byte)'H', 0xE0, 0x01, 0x20, 0x03, 0xD2, 0x09, 0xE8, 0x80,
+            3, 0, 48, 0, 88, 0, 40, 0, 32, 0, 13, 0, 6, 5, 24, 0, 0, 0, 0, 0,
+            0x05, 0x05, 0x40, 0x00, 0x82, 0x02, 0x20, 0x00, 0x11, 0x01, 0, 0 };
+
         protected TestFiles() {
             Directory.CreateDirectory(folder);
         }
