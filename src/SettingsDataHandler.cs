@@ -230,10 +230,14 @@ namespace LantaLor {
                 valFromEnableGPIO = Convert.ToUInt16(Char.Parse(settingsData.LcdConfigFlags.BacklightEnableGPIO));
                 valFromEnableGPIO -= Convert.ToUInt16('A');
                 valFromEnableGPIO++;
+                // The field holds only indices 1 to 15, so letters "A" to "O" fit. A later letter
+                // would wrap onto another GPIO, so it gives 0, the same value as an empty string.
+                if (valFromEnableGPIO > 15) {
+                    MessageBox.Show("Backlight Enable GPIO " + settingsData.LcdConfigFlags.BacklightEnableGPIO + " does not fit into the LCD-Config-Flags! \nOnly GPIO A to O can be set, no GPIO was set!");
+                    valFromEnableGPIO = 0;
+                }
                 valFromEnableGPIO *= 128;
-                // The mask keeps only indices 1 to 15, so letters "A" to "O" fit. "P" gives 16 *
-                // 128 = 2048, which the mask cuts to 0, the same value as an empty string. Because
-                // of the mask, a larger letter cannot carry into bit 11.
+                // Because of the mask, no letter can carry into bit 11.
                 valFromEnableGPIO &= 0x00000780;
             } else {
                 valFromEnableGPIO = 0;

@@ -54,16 +54,18 @@ namespace LantaLor {
         }
 
         [Theory]
-        [InlineData("A", 0x80)]
-        [InlineData("G", 0x380)]
-        [InlineData("O", 0x780)]
-        [InlineData("P", 0)]
-        [InlineData("", 0)]
-        public void TheBacklightLetterFillsBits7To10(string letter, int flags) {
+        [InlineData("A", 0x80, 0)]
+        [InlineData("G", 0x380, 0)]
+        [InlineData("O", 0x780, 0)]
+        [InlineData("P", 0, 1)]
+        [InlineData("", 0, 0)]
+        public void TheBacklightLetterFillsBits7To10(string letter, int flags, int notices) {
             XDocument settings = Only();
             settings.Descendants("BacklightEnableGPIO").Single().Value = letter;
             Load(settings);
-            Assert.Equal(flags, handler.GetUShortLCDflags());
+            ushort lcdFlags = 0;
+            Assert.Equal(notices, Notices(() => lcdFlags = handler.GetUShortLCDflags()));
+            Assert.Equal(flags, lcdFlags);
         }
 
         [Fact]
