@@ -455,11 +455,11 @@ namespace LantaLor {
         /// value is not caught: ushort.Parse and byte.Parse throw FormatException or
         /// OverflowException, and bool.Parse throws FormatException.
         /// </summary>
-        public void readXMLNode(XmlElement xmlDoc, string subnodeName, ref ushort ushortValueToSet) {
+        public void readXMLNode(XmlElement parentElement, string subnodeName, ref ushort ushortValueToSet) {
             /// This is a workaround to prevent errors with xml files saved/created with older 
             /// versions of the TELVARA Settings.bin Generator.
             /// In such version the xml structure does not have  meanwhile supported elements.
-            XmlNode nodeToBeLoaded = xmlDoc.SelectSingleNode(subnodeName);
+            XmlNode nodeToBeLoaded = parentElement.SelectSingleNode(subnodeName);
             if (nodeToBeLoaded == null) {
                 MessageBox.Show("This xml file does not contain a node called \"" + subnodeName + "\" \n \n" +
                                 "A standard value was set to ensure the behavior of the system!\n\n" +
@@ -479,11 +479,11 @@ namespace LantaLor {
             }
         }
 
-        public void readXMLNode(XmlElement xmlDoc, string subnodeName, ref byte byteValueToSet) {
+        public void readXMLNode(XmlElement parentElement, string subnodeName, ref byte byteValueToSet) {
             /// This is a workaround to prevent errors with xml files saved/created with older 
             /// versions of the TELVARA Settings.bin Generator.
             /// In such version the xml structure does not have  meanwhile supported elements.
-            XmlNode nodeToBeLoaded = xmlDoc.SelectSingleNode(subnodeName);
+            XmlNode nodeToBeLoaded = parentElement.SelectSingleNode(subnodeName);
             if(nodeToBeLoaded == null) {
                 MessageBox.Show("This xml file does not contain a node called \"" + subnodeName + "\" \n \n" +
                                 "A standard value was set to ensure the behavior of the system!\n\n" +
@@ -500,11 +500,11 @@ namespace LantaLor {
             }
         }
 
-        public void readXMLNode(XmlElement xmlDoc, string subnodeName, ref string stringValueToSet) {
+        public void readXMLNode(XmlElement parentElement, string subnodeName, ref string stringValueToSet) {
             /// This is a workaround to prevent errors with xml files saved/created with older 
             /// versions of the TELVARA Settings.bin Generator.
             /// In such version the xml structure does not have  meanwhile supported elements.
-            XmlNode nodeToBeLoaded = xmlDoc.SelectSingleNode(subnodeName);
+            XmlNode nodeToBeLoaded = parentElement.SelectSingleNode(subnodeName);
             if (nodeToBeLoaded == null) {
                 MessageBox.Show("This xml file does not contain a node called \"" + subnodeName + "\" \n \n" +
                                 "A standard value was set to ensure the behavior of the system!\n\n" +
@@ -524,11 +524,11 @@ namespace LantaLor {
             }
         }
 
-        public void readXMLNode(XmlElement xmlDoc, string subnodeName, ref bool boolValueToSet) {
+        public void readXMLNode(XmlElement parentElement, string subnodeName, ref bool boolValueToSet) {
             /// This is a workaround to prevent errors with xml files saved/created with older 
             /// versions of the TELVARA Settings.bin Generator.
             /// In such version the xml structure does not have  meanwhile supported elements.
-            XmlNode nodeToBeLoaded = xmlDoc.SelectSingleNode(subnodeName);
+            XmlNode nodeToBeLoaded = parentElement.SelectSingleNode(subnodeName);
             if (nodeToBeLoaded == null) {
                 MessageBox.Show("This xml file does not contain a node called \"" + subnodeName + "\" \n \n" +
                                 "A standard value was set to ensure the behavior of the system!\n\n" +
